@@ -1,0 +1,10 @@
+namespace Minoza.SOLLATRA.PatchInstaller.Command.Conditions
+{
+    class ConditionAlwaysTrue : ICondition
+    {
+        public bool Check()
+        {
+            return true;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System.IO;
+using Minoza.SOLLATRA.PatchInstaller.Data;
+
+
+namespace Minoza.SOLLATRA.PatchInstaller.Command.Conditions
+{
+    class ConditionFileExists : ICondition
+    {
+        private PatchFileInfo _fileInfo;
+
+        internal ConditionFileExists(PatchFileInfo fileInfo)
+        {
+            _fileInfo = fileInfo;
+        }
+
+        public bool Check()
+        {
+            return File.Exists(_fileInfo.FullPath);
+        }
+    }
+}
