@@ -573,6 +573,9 @@ namespace Minoza.SOLLATRA.PatchInstaller
             if (PatchError.Success != error) {
                 return error;
             }
+            if (this._options.OATMode) {
+                error = this.CheckOutlookVersion();
+            }
             return error;
         }
 
@@ -729,7 +732,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
                             appName = tmp2.ProcessDispName;
                         }
                     }
-                    PatchGUI.ShowMessage(MessageID.MSG_TARGET_APP_RUNNING, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK, appName);
+                    PatchGUI.ShowMessage(MessageID.MSG_TARGET_IS_RUNNING, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK, appName);
                     // This stops at the first running process, so the user sees only one
                     // application name.
                     return PatchError.Target_App_Running;

@@ -92,7 +92,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Data
             {
                 // An empty backup path falls back to the backup root placeholder; file name
                 // defaults to the target's.
-                this._backup.RawPath = "[BACKUP_ROOT]";
+                this._backup.RawPath = "[PATCH_BACKUP_ROOT]";
             }
             if (String.IsNullOrEmpty(this._backup.FileName))
             {

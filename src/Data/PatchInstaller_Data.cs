@@ -575,7 +575,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Data
             int index = original.IndexOf(pathDef);
             if (0 <= index)
             {
-                char[] charArray = { '\\' };
+                char[] charArray = { '\\', Path.DirectorySeparatorChar };
                 pre = original.Substring(0, index);
                 int postIndex = pre.Length + pathDef.Length;
                 post = original.Substring(postIndex, (original.Length - postIndex));
