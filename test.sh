@@ -1,7 +1,9 @@
 #!/usr/bin/env bash
-# Builds PatchInstaller and its tests, and runs the tests under Mono with xunit's console runner.
+# Builds PatchInstaller, its stand-ins and its tests, and runs the tests under Mono with xunit's
+# console runner.
 set -euo pipefail
 cd "$(dirname "$0")"
+source stubs/env.sh
 dotnet build tests/PatchInstaller.Tests -c Release --nologo -v q
 packages=${NUGET_PACKAGES:-$HOME/.nuget/packages}
 log=$(mktemp)

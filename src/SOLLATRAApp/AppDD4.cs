@@ -38,15 +38,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
 
         public bool ExistsProcess()
         {
-            string target = "DeviceDetector";
-            foreach (Process proc in Process.GetProcesses())
-            {
-                if (proc.ProcessName == target)
-                {
-                    return true;
-                }
-            }
-            return false;
+            return Process.GetProcessesByName("DeviceDetector").Length > 0;
         }
 
         public bool AutoExit()
