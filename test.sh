@@ -4,6 +4,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 source stubs/env.sh
+# The tests that run inside the runner use a registry of their own; each installer run gets another.
+export MONO_REGISTRY_PATH=$(mktemp -d)
 dotnet build tests/PatchInstaller.Tests -c Release --nologo -v q
 packages=${NUGET_PACKAGES:-$HOME/.nuget/packages}
 log=$(mktemp)
