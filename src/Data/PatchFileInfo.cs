@@ -13,8 +13,9 @@ namespace Minoza.SOLLATRA.PatchInstaller.Data
     class PatchFileInfo
     {
         /// <summary>
-        /// The folder keeps its [TOKENS] until Path is first read, so a command list built under one
-        /// PatchInfoData expands them under the one in force when it runs.
+        /// The [TOKENS] are expanded when Path is first read, not when the file is named, and the
+        /// result is kept: a step is undone on the folder it ran on, even after
+        /// PatchInfoData.MainPatchInfoData has changed.
         /// </summary>
         private ExpandPath _path;
         private string _fileName;
