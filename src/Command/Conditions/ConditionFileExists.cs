@@ -1,4 +1,3 @@
-using System.IO;
 using Minoza.SOLLATRA.PatchInstaller.Data;
 
 
@@ -15,7 +14,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command.Conditions
 
         public bool Check()
         {
-            return File.Exists(_fileInfo.FullPath);
+            return _fileInfo.Exists();
         }
     }
 }
