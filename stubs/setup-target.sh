@@ -4,7 +4,9 @@
 # UpdateManager.exe (stubs/companion.sh), writes the Install keys (Path, Version) that AppODMSDM and
 # AppODMSTM read and the setting the example patch changes, and installs the services UA_Service and
 # Minoza DVR Service, running, in the advapi32 stand-in's state. Mono keeps the registry in files:
-# under $MONO_REGISTRY_PATH when that is set.
+# under $MONO_REGISTRY_PATH when that is set. The pause at the end lets the timer thread that Mono's
+# registry starts to save each key settle before csharp exits; were it aborted while sorting its
+# timers, csharp would crash.
 set -euo pipefail
 source "$(dirname "$0")/env.sh"
 dir=${1:?usage: stubs/setup-target.sh INSTALL_DIR}
@@ -21,6 +23,7 @@ foreach (string module in new[] { \"Dictation Module\", \"Transcription Module\"
     Microsoft.Win32.Registry.SetValue(@\"$key\\\" + module + @\"\\Install\", \"Version\", \"6.2.0.0\");
 }
 Microsoft.Win32.Registry.SetValue(@\"$key\\Dictation Module\\Settings\", \"UploadMode\", 0);
+System.Threading.Thread.Sleep(200);
 "
 mkdir -p "$PATCH_STANDIN_STATE/services"
 echo 4 > "$PATCH_STANDIN_STATE/services/UA_Service"

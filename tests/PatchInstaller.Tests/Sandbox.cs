@@ -122,7 +122,9 @@ namespace PatchInstaller.Tests
         internal string CSharp(string code)
         {
             string script = Path.Combine(Root, "script.cs");
-            File.WriteAllText(script, code);
+            // Mono's registry saves through a new Timer on each written key; were csharp to exit while the
+            // timer thread still sorts its list, Mono would abort it there and the process would crash.
+            File.WriteAllText(script, code + " System.Threading.Thread.Sleep(200);");
             ProcessStartInfo info = Info("csharp", Quote(script));
             info.RedirectStandardOutput = true;
             using (Process proc = Process.Start(info))
