@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 
 using Minoza.SOLLATRA.PatchInstaller.GUI;
 using Minoza.SOLLATRA.PatchInstaller.Options;
@@ -20,9 +19,12 @@ namespace Minoza.SOLLATRA.PatchInstaller
         {
             PatchOptions options = PatchOptions.Parse(args);
             PatchInstallerMain main;
-            try {
+            try
+            {
                 main = new PatchInstallerMain(options);
-            } catch (Exception ex) {
+            }
+            catch (Exception ex)
+            {
                 PatchGUI.DispException(ex);
                 return;
             }
