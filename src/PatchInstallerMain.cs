@@ -215,6 +215,13 @@ namespace Minoza.SOLLATRA.PatchInstaller
                     PatchGUI.ShowMessage(msgId, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK);
                 }
             }
+            else
+            {
+                // With no command list for the TMP build nothing was changed; the applications are
+                // started again and the failure is shown.
+                this._appHandler.AutoStart();
+                PatchGUI.ShowMessage((mode == ExecMode.Install) ? MessageID.MSG_FAIL_INSTALL : MessageID.MSG_FAIL_UNINSTALL, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK);
+            }
 
             return flag;
         }
@@ -369,6 +376,13 @@ namespace Minoza.SOLLATRA.PatchInstaller
 
                     PatchGUI.ShowMessage(msgId, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK);
                 }
+            }
+            else
+            {
+                // With no command list nothing was changed; the applications are started again and
+                // the failure is shown.
+                this._appHandler.AutoStart();
+                PatchGUI.ShowMessage((mode == ExecMode.Install) ? MessageID.MSG_FAIL_INSTALL : MessageID.MSG_FAIL_UNINSTALL, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK);
             }
         }
 

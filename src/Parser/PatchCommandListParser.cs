@@ -1,8 +1,10 @@
+using System;
 using System.Xml;
 
 using Minoza.SOLLATRA.PatchInstaller.Common;
 using Minoza.SOLLATRA.PatchInstaller.Command;
 using Minoza.SOLLATRA.PatchInstaller.Options;
+using Minoza.SOLLATRA.PatchInstaller.Utility;
 
 
 namespace Minoza.SOLLATRA.PatchInstaller.Parser
@@ -18,7 +20,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Parser
 
         /// <summary>
         /// Each Patch node becomes one command; the patch info file step is added last, so it
-        /// follows every file operation.
+        /// follows every file operation. A node that cannot be built gives null, not a partial list.
         /// </summary>
         internal ICommand Parse(ExecMode mode, PatchOptions option)
         {
@@ -41,8 +43,10 @@ namespace Minoza.SOLLATRA.PatchInstaller.Parser
                     execlist.Add(xml.Build(mode));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                LogHelper.outErrorLog(ex, "PatchCommandListParser caught an exception!");
+                return null;
             }
 
             return execlist;

@@ -224,6 +224,43 @@ namespace PatchInstaller.Tests
             }
         }
 
+        /// <summary>
+        /// A Patch element that cannot be built, in this patch or in the Temporary build it replaces:
+        /// no step runs, and the companions are started again.
+        /// </summary>
+        [Theory]
+        [InlineData("Official")]
+        [InlineData("Temporary")]
+        public void ABrokenPatchElementRunsNoStepAndRestartsTheCompanions(string broken)
+        {
+            using (Sandbox box = new Sandbox())
+            {
+                string replace = Sandbox.FilePatch("Replace", "DictationCore.dll");
+                string noFileName = "<Patch Command=\"Replace\"><Target Path=\"[ODMS_INST_ROOT]\"/></Patch>";
+                if (broken == "Temporary")
+                {
+                    InstallTemporary(box);
+                    box.WritePatch(replace + noFileName, "Temporary");
+                    File.Copy(box.PatchDir + "/PatchInfo.xml", Sandbox.Installed("Temporary") + "/PatchInfo.xml", true);
+                    box.Write("patch/DictationCore.dll", "official");
+                    box.WritePatch(replace, revision: 2);
+                }
+                else
+                {
+                    box.WritePatch(replace + noFileName);
+                }
+                string dll = box.Read(Dll);
+                box.Start(box.InstallDir + "/Notification.exe");
+                Assert.True(Sandbox.WaitFor(() => box.Window(Notification) != null));
+                string pid = box.Window(Notification);
+
+                Assert.Equal(0, box.Run("/q"));
+                Assert.Equal(dll, box.Read(Dll));
+                Assert.False(File.Exists(Sandbox.Installed() + "/PatchInfo.xml"));
+                Assert.True(Sandbox.WaitFor(() => box.Window(Notification) != null && box.Window(Notification) != pid));
+            }
+        }
+
         [Fact]
         public void OfficialPatchUninstallsTheTemporaryBuildFirst()
         {
