@@ -98,6 +98,13 @@ namespace PatchInstaller.Tests
 
                 Assert.Equal(0, box.Run("/q"));
                 Assert.Equal("5 new 0", box.CSharp(values));
+                // A key that cannot be written fails the uninstall, which keeps its backups for the next one.
+                string keyDir = box.Root + "/registry/LocalMachine/software/minoza/test";
+                Directory.Move(keyDir, keyDir + ".aside");
+                File.WriteAllText(keyDir, "");
+                Assert.Equal(0, box.Run("/q"));
+                File.Delete(keyDir);
+                Directory.Move(keyDir + ".aside", keyDir);
                 Assert.Equal(0, box.Run("/q"));
                 Assert.Equal("2 old 0", box.CSharp(values));
                 Assert.Equal(0, box.Run("/q /o"));

@@ -120,8 +120,8 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command.Task
                         }
 
                         // The backup file is moved aside rather than deleted so Rollback can put
-                        // it back.
-                        if (_backup.Exists())
+                        // it back; after a failed write it stays where it is.
+                        if (result && _backup.Exists())
                         {
                             _targetBackup = PatchFileInfo.GetTempFile();
 
