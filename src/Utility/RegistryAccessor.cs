@@ -69,7 +69,8 @@ namespace Minoza.SOLLATRA.PatchInstaller.Utility
         }
 
         /// <summary>
-        /// The key is created when it does not exist yet.
+        /// The key is created when it does not exist yet. A DWORD holds an int, so a uint above
+        /// Int32.MaxValue is written by its bits.
         /// </summary>
         internal static bool SetRegistryValue(RegType type, string subKey, string valueName, T value, RegistryValueKind kind)
         {
@@ -78,7 +79,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Utility
                 using (RegistryKey root = OpenRootKey(type))
                 using (RegistryKey key = root.CreateSubKey(subKey))
                 {
-                    key.SetValue(valueName, value, kind);
+                    key.SetValue(valueName, (value is uint) ? unchecked((int)(uint)(object)value) : (object)value, kind);
                     return true;
                 }
             }

@@ -58,7 +58,8 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command.Task
                                 Int32.MaxValue);
                             if (temp != Int32.MaxValue)
                             {
-                                beforeValue = temp.ToString();
+                                // saved unsigned, as Rollback parses it
+                                beforeValue = ((uint)temp).ToString();
                             }
 
                             uint tempValue = 0;

@@ -41,17 +41,18 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command.Task
                         int dwordInt = RegistryAccessor<int>.GetRegistryValue(_registry.Key, _registry.SubKey, _registry.ValueName, Int32.MaxValue);
                         if (dwordInt != Int32.MaxValue)
                         {
-                            // Signed read but unsigned write: values above 0x7FFFFFFF are saved as
-                            // negative text. UInt32.TryParse then rejects that text at rollback,
-                            // so they are not restored.
-                            backupValue = dwordInt.ToString();
+                            // Read signed but saved unsigned, as Rollback parses it.
+                            backupValue = ((uint)dwordInt).ToString();
                         }
                         uint val = 0;
-                        // If the configured value is not a valid uint, nothing is written, yet ret
-                        // stays true and the task is marked done.
+                        // A configured value that is not a valid uint fails the task.
                         if (UInt32.TryParse(_registry.Value, out val))
                         {
                             ret = RegistryAccessor<uint>.SetRegistryValue(_registry.Key, _registry.SubKey, _registry.ValueName, val, RegistryValueKind.DWord);
+                        }
+                        else
+                        {
+                            ret = false;
                         }
                     }
                     else if (_registry.ValueKind == RegValueKind.STRING)
