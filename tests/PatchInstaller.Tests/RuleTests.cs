@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using Microsoft.Win32;
 using Minoza.SOLLATRA.PatchInstaller.Command;
@@ -116,6 +117,10 @@ namespace PatchInstaller.Tests
             Assert.Equal(new[] { "execute failing", "execute working" }, log);
         }
 
+        /// <summary>
+        /// The copy and delete tasks undo what they did; a target the copy could not back up is not
+        /// overwritten.
+        /// </summary>
         [Fact]
         public void CopyAndDeleteTasksPutTheFilesBackOnRollback()
         {
@@ -141,6 +146,17 @@ namespace PatchInstaller.Tests
                 Assert.Equal("old", File.ReadAllText(target.FullPath));
                 Assert.Equal("new", File.ReadAllText(source.FullPath));
                 Assert.False(added.Exists());
+
+                // A target that a program holds through every backup attempt (about 5 s) and lets go
+                // after 7 s, while the copy still retries, is left as it was.
+                TaskCopyFile held = new TaskCopyFile(source, target);
+                using (FileStream locked = new FileStream(target.FullPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                using (new Timer(state => locked.Dispose(), null, 7000, Timeout.Infinite))
+                {
+                    Assert.False(held.Execute());
+                }
+                held.Rollback();
+                Assert.Equal("old", File.ReadAllText(target.FullPath));
             }
             finally
             {

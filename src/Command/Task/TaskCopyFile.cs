@@ -36,21 +36,27 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command.Task
                     // Each copy gets up to 20 attempts 250 ms apart, about 5 seconds in all, to
                     // ride out files briefly locked by closing programs.
                     _targetBackup = PatchFileInfo.GetTempFile();
-                    // If all backup attempts fail, _targetBackup still points at a temp file that
-                    // may not hold the old content, and the copy goes ahead anyway.
+                    // If all backup attempts fail, the target is not overwritten: Rollback would
+                    // have no old content to put back.
                     for (int i = 1; i <= 20; i++)
                     {
                         try
                         {
                             File.Copy(_target.FullPath, _targetBackup.FullPath, true);
                             // success
+                            ret = true;
                             break;
                         }
                         catch (Exception e)
                         {
+                            ret = false;
                         }
                         // wait and retry
                         Thread.Sleep(250);
+                    }
+                    if (!ret)
+                    {
+                        return false;
                     }
                 }
                 for (int i = 1; i <= 20; i++)
