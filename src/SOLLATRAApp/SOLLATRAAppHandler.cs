@@ -40,9 +40,8 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
             bool result = true;
             foreach (IProcessHandler app in this._processList)
             {
-                // Each call overwrites result, so only the last process's outcome is returned;
-                // earlier failures are lost.
-                result = app.AutoExit(); //auto exit all process
+                // Every process is asked to exit; any one that fails fails the whole.
+                result &= app.AutoExit(); //auto exit all process
             }
             return result;
         }
@@ -55,11 +54,11 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
             }
             bool result = true;
             int cnt = this._processList.Count;
-            // Restarts in reverse of exit order; as with exit, only the last result is returned.
+            // Restarts in reverse of exit order; as with exit, any one that fails fails the whole.
             for (int index = cnt - 1; index >= 0; index--)
             {
                 IProcessHandler app = this._processList[index]; //startup in reverse order
-                result = app.AutoStartup();
+                result &= app.AutoStartup();
             }
             return result; 
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Xml;
@@ -7,6 +8,7 @@ using Microsoft.Win32;
 using Minoza.SOLLATRA.PatchInstaller.Command;
 using Minoza.SOLLATRA.PatchInstaller.Command.Conditions;
 using Minoza.SOLLATRA.PatchInstaller.Command.Task;
+using Minoza.SOLLATRA.PatchInstaller.Common;
 using Minoza.SOLLATRA.PatchInstaller.Data;
 using Minoza.SOLLATRA.PatchInstaller.Options;
 using Minoza.SOLLATRA.PatchInstaller.Parser;
@@ -161,6 +163,29 @@ namespace PatchInstaller.Tests
             finally
             {
                 Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// A companion window that takes no message fails AutoExit, though UA_Service, the last of
+        /// the ODMS handlers, has nothing to stop.
+        /// </summary>
+        [Fact]
+        public void AutoExitFailsWhenAnEarlierProgramStaysOpen()
+        {
+            string before = Environment.GetEnvironmentVariable("PATCH_STANDIN_STATE");
+            string state = Path.Combine(Path.GetTempPath(), "standins-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(state, "windows"));
+            File.WriteAllText(Path.Combine(state, "windows", "SOLLATRANotification_R5"), Process.GetCurrentProcess().Id + "\n");
+            Environment.SetEnvironmentVariable("PATCH_STANDIN_STATE", state);
+            try
+            {
+                Assert.False(new SOLLATRAAppHandler(SOLLATRAAppType.ODMS).AutoExit());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATCH_STANDIN_STATE", before);
+                Directory.Delete(state, true);
             }
         }
 
