@@ -89,7 +89,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         {
             // Compared by exact, case-sensitive process name.
             string procName = @"ODMSExp";
-            Process[] proc = Process.GetProcesses();
+            Process[] proc = Process.GetProcessesByName(procName);
 
             foreach( Process p in proc )
             {

@@ -54,7 +54,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         public bool ExistsProcess()
         {
             string target = "DictationModule";
-            Process[] procList = Process.GetProcesses();
+            Process[] procList = Process.GetProcessesByName(target);
             foreach (Process proc in procList)
             {
                 if (proc.ProcessName == target)

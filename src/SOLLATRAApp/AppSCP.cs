@@ -48,7 +48,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         public bool ExistsProcess()
         {
             string target = "SystemConfigurationProgram";
-            Process[] procList = Process.GetProcesses();
+            Process[] procList = Process.GetProcessesByName(target);
             foreach (Process proc in procList)
             {
                 if (proc.ProcessName == target)

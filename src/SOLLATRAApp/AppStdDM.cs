@@ -65,9 +65,10 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
             // ".exe" extension, so any running process with exactly this name counts, whatever its
             // path or session.
             String processName = "DictationModule";
-            // GetProcesses returns a snapshot; a process that starts after this call is not seen,
-            // so a false result does not guarantee the module stays closed.
-            System.Diagnostics.Process[] procs = System.Diagnostics.Process.GetProcesses();
+            // GetProcessesByName returns a snapshot, leaving out a process that ends while it is
+            // taken; a process that starts after this call is not seen, so a false result does not
+            // guarantee the module stays closed.
+            System.Diagnostics.Process[] procs = System.Diagnostics.Process.GetProcessesByName(processName);
             foreach (System.Diagnostics.Process proc in procs)
             {
                 if (proc.ProcessName == processName)

@@ -47,7 +47,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         public bool ExistsProcess()
         {
             string procName = @"TranscriptionModule";
-            Process[] proc = Process.GetProcesses();
+            Process[] proc = Process.GetProcessesByName(procName);
 
             foreach (Process p in proc)
             {

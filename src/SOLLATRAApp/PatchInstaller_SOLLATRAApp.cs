@@ -183,7 +183,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         public bool ExistsProcess()
         {
             const string PROCNAME = "TranscriptionModule";
-            Process[] procArray = Process.GetProcesses();
+            Process[] procArray = Process.GetProcessesByName(PROCNAME);
 
             foreach (Process proc in procArray)
             {

@@ -28,7 +28,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         public bool ExistsProcess()
         {
             string procName = @"WcsSettings";
-            Process[] proc = Process.GetProcesses();
+            Process[] proc = Process.GetProcessesByName(procName);
 
             foreach (Process p in proc)
             {

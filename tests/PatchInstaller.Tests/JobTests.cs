@@ -178,6 +178,8 @@ namespace PatchInstaller.Tests
             {
                 File.Copy("/bin/sleep", box.InstallDir + "/DictationModule");
                 box.Start(box.InstallDir + "/DictationModule", "1");
+                // Other programs start and end all the while, as on a busy machine.
+                box.Start("sh", "-c \"while :; do /bin/true; done\"");
                 Assert.Equal(0, box.Run("/q"));
                 Assert.Equal(Patched, box.Read(Dll));
             }
