@@ -21,7 +21,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
 	/// </summary>
 	internal class PatchInstallerMain
 	{
-		#region syaretariyan
+		#region constructor
 
         /// <summary>
         /// コンストラクタです。
@@ -67,7 +67,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
             }
         }
 
-		#endregion syaretariyan
+		#endregion constructor
 
         #region method
 

@@ -10,7 +10,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
     /// </summary>
     internal class AppOACClient : SOLLATRAAppBase, IProcessHandler
     {
-        #region syaretariyan
+        #region constructor
         private static AppOACClient _singleInstance = new AppOACClient();
         private static readonly string windowName = "OACCLIENT_WINDOW";
         /// <summary>
@@ -37,7 +37,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         /// </summary>
         private WindowAppHandler appHandler = new WindowAppHandler();
 
-        #endregion syaretariyan
+        #endregion constructor
 
         #region method
 

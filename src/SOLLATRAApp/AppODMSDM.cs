@@ -28,7 +28,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         {
         }
 
-        #region IODMSApp implementation
+        #region IDSSApp implementation
         
         public override SOLLATRAProcessType GetConfirmExitTarget()
         {
@@ -41,7 +41,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
 
         #endregion
 
-        #region IProcessAppHandler implementation
+        #region IProcessHandler implementation
 
         private static readonly string execName = "DictationModule.exe";
 

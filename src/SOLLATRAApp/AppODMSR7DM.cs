@@ -29,7 +29,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         {
         }
 
-        #region IODMSApp implementation
+        #region IDSSApp implementation
         
         public override SOLLATRAProcessType GetConfirmExitTarget()
         {
@@ -42,7 +42,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
 
         #endregion
 
-        #region IProcessAppHandler implementation
+        #region IProcessHandler implementation
 
         private static readonly string execName = "DictationModule.exe";
         private WindowAppHandler appHandler = new WindowAppHandler();

@@ -25,7 +25,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         {
         }
 
-        #region IODMSApp implementation
+        #region IDSSApp implementation
         
         public override SOLLATRAProcessType GetConfirmExitTarget()
         {
@@ -38,7 +38,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
 
         #endregion
 
-        #region IProcessAppHandler implementation
+        #region IProcessHandler implementation
 
         private static readonly string execName = "TranscriptionModule.exe";
         private WindowAppHandler appHandler = new WindowAppHandler();

@@ -40,7 +40,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
 
         #endregion
 
-        #region IProcessAppHandler implementation
+        #region IProcessHandler implementation
         
         /// <summary>
         /// Case-sensitive match on the process name without ".exe", across all sessions.

@@ -8,7 +8,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
     /// </summary>
     internal class ProcWCS : ProcServiceBase
     {
-        #region syaretariyan
+        #region constructor
         private static readonly string serviceName = "WirelessCommunicationService";
         /// <summary>
         /// The one instance is created when the type is first used; the constructor is private, so
@@ -25,6 +25,6 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         {
             return _singleInstance;
         }
-        #endregion syaretariyan
+        #endregion constructor
     }
 }
