@@ -54,7 +54,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         private static ICommand BuildUnInstaller(ParamFilesInfo patchFileInfo)
         {
             CommandAdd kai = new CommandAdd();
-            kai._preondition = new ConditionFileExists(patchFileInfo.Target);
+            kai._precondition = new ConditionFileExists(patchFileInfo.Target);
             // Targetが存在してるならば消す。
             kai._command.Add(new TaskDeleteFile(patchFileInfo.Target, null));
 

@@ -16,7 +16,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         protected ExecutableList _command = new ExecutableList();
 
         protected ICondition _essentialCondition = new ConditionAlwaysTrue();             // 作業する前提としてのチェック
-        protected ICondition _preondition = new ConditionAlwaysTrue();
+        protected ICondition _precondition = new ConditionAlwaysTrue();
 
 
         protected CommandBase()
@@ -27,7 +27,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         {
             // Fails only when the essential check fails; a false precondition skips the work and
             // still reports success, so a patch whose file is absent is not an error.
-            return (_essentialCondition.Check() && ((!_preondition.Check()) || _command.Execute()));
+            return (_essentialCondition.Check() && ((!_precondition.Check()) || _command.Execute()));
         }
 
         public bool Commit()

@@ -50,7 +50,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         private static ICommand BuildUnInstaller(PatchRegistryInfo registryInfo, PatchFileInfo backup)
         {
             CommandCreateRegistry kai = new CommandCreateRegistry();
-            kai._preondition = new ConditionFileExists(backup);
+            kai._precondition = new ConditionFileExists(backup);
 
             kai._command.Add(new TaskRegistryRestoreValue(registryInfo, backup));
 

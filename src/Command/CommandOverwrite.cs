@@ -65,7 +65,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
                 CommandOverwrite command = new CommandOverwrite();
 
                 // Ties the restore to the backup file's existence.
-                command._preondition = new ConditionFileExists(patchFileInfo.Backup);
+                command._precondition = new ConditionFileExists(patchFileInfo.Backup);
 
                 command._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null)); // バックアップのコピー
                 command._command.Add(new TaskDeleteFile(patchFileInfo.Backup, null)); // バックアップの削除

@@ -47,7 +47,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
 
             // 対となるファイルが無いと実行できない＝全体処置なし
             // Condition
-            kai._preondition = new ConditionFileExists(patchFileInfo.Target);        // Target必須
+            kai._precondition = new ConditionFileExists(patchFileInfo.Target);        // Target必須
 
             // バックアップフォルダを作る
             kai._command.Add(new TaskCreateDirectory(patchFileInfo.Backup));
@@ -75,7 +75,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
 
             #region build
             // Backupフォルダにファイルが存在したならば、「戻し」＝Targetに「Backupにバックアップされているファイルを上書き保存」
-            kai._preondition = new ConditionFileExists(patchFileInfo.Backup);     // Backup必須
+            kai._precondition = new ConditionFileExists(patchFileInfo.Backup);     // Backup必須
 
             // Backup→Targetにコピーする
             kai._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null));

@@ -41,7 +41,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         private static ICommand BuildInstaller(ParamFilesInfo patchFileInfo)
         {
             CommandReplace replaceCommand = new CommandReplace();
-            replaceCommand._preondition = new ConditionFileExists(patchFileInfo.Target);
+            replaceCommand._precondition = new ConditionFileExists(patchFileInfo.Target);
             replaceCommand._command.Add(new TaskCreateDirectory(patchFileInfo.Backup)); //create directory first to kick an exception if target not found
             // An existing backup is kept, so a reinstall never overwrites the first saved
             // original.
@@ -60,7 +60,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         private static ICommand BuildUnInstaller(ParamFilesInfo patchFileInfo)
         {
             CommandReplace replaceCommand = new CommandReplace();
-            replaceCommand._preondition = new ConditionFileExists(patchFileInfo.Backup);
+            replaceCommand._precondition = new ConditionFileExists(patchFileInfo.Backup);
             replaceCommand._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target));
             replaceCommand._command.Add(new TaskDeleteFile(patchFileInfo.Backup));
             ICondition condition = new ConditionIsEmptyDirectory(patchFileInfo.Backup.Path);

@@ -40,7 +40,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         private static ICommand BuildInstaller(ParamFilesInfo patchFileInfo)
         {
             CommandReplaceCOM replaceCommand = new CommandReplaceCOM();
-            replaceCommand._preondition = new ConditionFileExists(patchFileInfo.Target);
+            replaceCommand._precondition = new ConditionFileExists(patchFileInfo.Target);
             // Folder is created before unregistering so a missing target path fails first.
             replaceCommand._command.Add(new TaskCreateDirectory(patchFileInfo.Backup)); //create directory first to kick an exception if target not found
             replaceCommand._command.Add(new TaskUnregisterCOM(patchFileInfo.Target));
@@ -60,7 +60,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         private static ICommand BuildUnInstaller(ParamFilesInfo patchFileInfo)
         {
             CommandReplaceCOM replaceCommand = new CommandReplaceCOM();
-            replaceCommand._preondition = new ConditionFileExists(patchFileInfo.Backup);
+            replaceCommand._precondition = new ConditionFileExists(patchFileInfo.Backup);
             replaceCommand._command.Add(new TaskUnregisterCOM(patchFileInfo.Target));
             replaceCommand._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target));
             replaceCommand._command.Add(new TaskRegisterCOM(patchFileInfo.Target));

@@ -38,7 +38,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         {
             CommandRestore kai = new CommandRestore();
 
-            kai._preondition = new ConditionFileExists(patchFileInfo.Backup);
+            kai._precondition = new ConditionFileExists(patchFileInfo.Backup);
             
             kai._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null));
             kai._command.Add(new TaskDeleteFile(patchFileInfo.Backup, null));

@@ -98,7 +98,7 @@ namespace PatchInstaller.Tests
             internal Probe(bool essential, bool precondition, ICommand step)
             {
                 _essentialCondition = new Condition { Value = essential };
-                _preondition = new Condition { Value = precondition };
+                _precondition = new Condition { Value = precondition };
                 _command.Add(step);
             }
         }
