@@ -38,13 +38,13 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         /// </summary>
         private static ICommand BuildInstaller(ParamFilesInfo patchFileInfo)
         {
-            CommandAdd kai = new CommandAdd();
+            CommandAdd command = new CommandAdd();
 
             // SourceをTargetにコピーする
-            kai._command.Add(new TaskCopyFile(patchFileInfo.Source, patchFileInfo.Target, null));
+            command._command.Add(new TaskCopyFile(patchFileInfo.Source, patchFileInfo.Target, null));
 
 
-            return kai;
+            return command;
         }
 
         /// <summary>
@@ -53,12 +53,12 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         /// </summary>
         private static ICommand BuildUnInstaller(ParamFilesInfo patchFileInfo)
         {
-            CommandAdd kai = new CommandAdd();
-            kai._precondition = new ConditionFileExists(patchFileInfo.Target);
+            CommandAdd command = new CommandAdd();
+            command._precondition = new ConditionFileExists(patchFileInfo.Target);
             // Targetが存在してるならば消す。
-            kai._command.Add(new TaskDeleteFile(patchFileInfo.Target, null));
+            command._command.Add(new TaskDeleteFile(patchFileInfo.Target, null));
 
-            return kai;
+            return command;
         }
     }
 }

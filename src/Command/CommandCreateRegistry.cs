@@ -35,13 +35,13 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
 
         private static ICommand BuildInstaller(PatchRegistryInfo registryInfo, PatchFileInfo backup)
         {
-            CommandCreateRegistry kai = new CommandCreateRegistry();
+            CommandCreateRegistry command = new CommandCreateRegistry();
 
             // バックアップフォルダを作ってから値を設定する(元の値はBackupに書かれる)
-            kai._command.Add(new TaskCreateDirectory(backup));
-            kai._command.Add(new TaskRegistrySetValue(registryInfo, backup));
+            command._command.Add(new TaskCreateDirectory(backup));
+            command._command.Add(new TaskRegistrySetValue(registryInfo, backup));
 
-            return kai;
+            return command;
         }
 
         /// <summary>
@@ -49,12 +49,12 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         /// </summary>
         private static ICommand BuildUnInstaller(PatchRegistryInfo registryInfo, PatchFileInfo backup)
         {
-            CommandCreateRegistry kai = new CommandCreateRegistry();
-            kai._precondition = new ConditionFileExists(backup);
+            CommandCreateRegistry command = new CommandCreateRegistry();
+            command._precondition = new ConditionFileExists(backup);
 
-            kai._command.Add(new TaskRegistryRestoreValue(registryInfo, backup));
+            command._command.Add(new TaskRegistryRestoreValue(registryInfo, backup));
 
-            return kai;
+            return command;
         }
     }
 }

@@ -40,26 +40,26 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
 
         private ICommand BuildInstaller()
         {
-            CommandHandlePatchXML kai = new CommandHandlePatchXML();
+            CommandHandlePatchXML command = new CommandHandlePatchXML();
 
             // 動的にディレクトリ作っているのは、Repository Serviceによってインストールされている場合があるので。
-            kai._command.Add(new TaskCreateDirectory(_target));
+            command._command.Add(new TaskCreateDirectory(_target));
             // Always copies, so the installed patch info is replaced with the latest one.
-            kai._command.Add(new TaskCopyFile(_source, _target, new ConditionAlwaysTrue() ) );
+            command._command.Add(new TaskCopyFile(_source, _target, new ConditionAlwaysTrue() ) );
 
-            return kai;
+            return command;
         }
 
         private ICommand BuildUnInstaller()
         {
-            CommandHandlePatchXML kai = new CommandHandlePatchXML();
+            CommandHandlePatchXML command = new CommandHandlePatchXML();
 
             // Directoryに残ったら、削除。
-            kai._command.Add(new TaskDeleteFile(_target, null));
+            command._command.Add(new TaskDeleteFile(_target, null));
             // No condition: the folder is removed even if other files are still in it.
-            kai._command.Add(new TaskDeleteDirectory(_target, null));
+            command._command.Add(new TaskDeleteDirectory(_target, null));
 
-            return kai;
+            return command;
         }
 
     }

@@ -40,29 +40,29 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         /// </summary>
         private static ICommand BuildInstaller(ParamFilesInfo patchFileInfo)
         {
-            CommandRemove kai = new CommandRemove();
+            CommandRemove command = new CommandRemove();
 
             #region Build
             // 処理をめんどくさくしないために、単純にフォルダを作ってからだーーー
 
             // 対となるファイルが無いと実行できない＝全体処置なし
             // Condition
-            kai._precondition = new ConditionFileExists(patchFileInfo.Target);        // Target必須
+            command._precondition = new ConditionFileExists(patchFileInfo.Target);        // Target必須
 
             // バックアップフォルダを作る
-            kai._command.Add(new TaskCreateDirectory(patchFileInfo.Backup));
+            command._command.Add(new TaskCreateDirectory(patchFileInfo.Backup));
 
             // Targetがバックアップフォルダに存在しなかったならば、バックアップの作成
             // Condition
             ICondition condCopy2Bak = new ConditionFileNotExists(patchFileInfo.Backup);  // まだバックアップが存在しないとき               // バックアップフォルダに同じファイルが存在しないならば実行
-            kai._command.Add(new TaskCopyFile(patchFileInfo.Target, patchFileInfo.Backup, condCopy2Bak));
+            command._command.Add(new TaskCopyFile(patchFileInfo.Target, patchFileInfo.Backup, condCopy2Bak));
 
             // Targetを削除
-            kai._command.Add(new TaskDeleteFile(patchFileInfo.Target, null));
+            command._command.Add(new TaskDeleteFile(patchFileInfo.Target, null));
             #endregion
 
 
-            return kai;
+            return command;
         }
 
         /// <summary>
@@ -71,25 +71,25 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         /// </summary>
         private static ICommand BuildUnInstaller(ParamFilesInfo patchFileInfo)
         {
-            CommandRemove kai = new CommandRemove();
+            CommandRemove command = new CommandRemove();
 
             #region build
             // Backupフォルダにファイルが存在したならば、「戻し」＝Targetに「Backupにバックアップされているファイルを上書き保存」
-            kai._precondition = new ConditionFileExists(patchFileInfo.Backup);     // Backup必須
+            command._precondition = new ConditionFileExists(patchFileInfo.Backup);     // Backup必須
 
             // Backup→Targetにコピーする
-            kai._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null));
+            command._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null));
 
             // Backupフォルダのファイルを削除
-            kai._command.Add(new TaskDeleteFile(patchFileInfo.Backup, null));
+            command._command.Add(new TaskDeleteFile(patchFileInfo.Backup, null));
 
 
             // Backupフォルダが空ならば、フォルダ削除
             ICondition cond = new ConditionIsEmptyDirectory(patchFileInfo.Backup.Path);
-            kai._command.Add(new TaskDeleteDirectory(patchFileInfo.Backup, cond));
+            command._command.Add(new TaskDeleteDirectory(patchFileInfo.Backup, cond));
             #endregion
 
-            return kai;
+            return command;
         }
     }
 }

@@ -36,15 +36,15 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         /// </summary>
         private static ICommand BuildInstaller(ParamFilesInfo patchFileInfo)
         {
-            CommandRestore kai = new CommandRestore();
+            CommandRestore command = new CommandRestore();
 
-            kai._precondition = new ConditionFileExists(patchFileInfo.Backup);
+            command._precondition = new ConditionFileExists(patchFileInfo.Backup);
             
-            kai._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null));
-            kai._command.Add(new TaskDeleteFile(patchFileInfo.Backup, null));
+            command._command.Add(new TaskCopyFile(patchFileInfo.Backup, patchFileInfo.Target, null));
+            command._command.Add(new TaskDeleteFile(patchFileInfo.Backup, null));
 
 
-            return kai;
+            return command;
         }
 
         /// <summary>
