@@ -141,7 +141,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
                 {
                     flag = false;
 
-                    flag = ExcuteTemporaryUninstall(ExecMode.Uninstall);
+                    flag = ExecuteTemporaryUninstall(ExecMode.Uninstall);
 
                     // On failure the temporary uninstall has already rolled back, restarted the
                     // applications and shown an error, so nothing more is done here.
@@ -156,19 +156,19 @@ namespace Minoza.SOLLATRA.PatchInstaller
                     
 
                     // パッチ適用処理を実行する
-                    ExcuteCommandOfficial(execMode);                                           
+                    ExecuteCommandOfficial(execMode);                                           
                 }
 
                 else // IKCMPインストールのみ実施
                 {
                     // パッチ適用処理を実行する
-                    ExcuteCommand(execMode, this._command);
+                    ExecuteCommand(execMode, this._command);
                 }
             }
             else if (type == ReleaseType.Temporary)
             {
                 // パッチ適用処理を実行する
-                ExcuteCommand(execMode, this._command);                                              
+                ExecuteCommand(execMode, this._command);                                              
             }
            
             
@@ -177,7 +177,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
         ///<summary>
         ///旧バージョンをアンインストールする処理
         /// </summary>
-        private bool ExcuteTemporaryUninstall(ExecMode mode)
+        private bool ExecuteTemporaryUninstall(ExecMode mode)
         {
             bool flag = false;
 
@@ -229,7 +229,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
         ///<summary>
         ///最新バージョンをインストールする処理
         /// </summary>
-        private void ExcuteCommandOfficial(ExecMode mode)
+        private void ExecuteCommandOfficial(ExecMode mode)
         {
             MessageID msgId = MessageID.MSG_UNDEFINED;
 
@@ -326,7 +326,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
         ///<summary>
         ///今までどおりのコマンド処理
         /// </summary>
-        private void ExcuteCommand(ExecMode mode, ICommand command)
+        private void ExecuteCommand(ExecMode mode, ICommand command)
         {
 
             // インストール処理をする
@@ -829,9 +829,9 @@ namespace Minoza.SOLLATRA.PatchInstaller
                 // tool, after the applications were just restarted.
                 Thread.Sleep(2000);
 
-                if (false == patch.Excecute(this._options.ExecuteDM, this._options.ExecuteTM, this._options.OutputLog))
+                if (false == patch.Execute(this._options.ExecuteDM, this._options.ExecuteTM, this._options.OutputLog))
                 {
-                    LogHelper.outErrorLog("patch.Excecute returns false.");
+                    LogHelper.outErrorLog("patch.Execute returns false.");
                     return false;
                 }
             } else {

@@ -80,7 +80,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
                 return false;
             }
 
-            // Only a fully checked path is kept; Excecute refuses to run while this is still
+            // Only a fully checked path is kept; Execute refuses to run while this is still
             // empty.
             _patchFullPath = patchPath;
             return true;
@@ -267,7 +267,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         /// Install a patch silently.
         /// </summary>
         /// <returns>True (Succeed) or False (Failed) </returns>
-        internal bool Excecute(bool doDM, bool doTM, bool doLogOut)
+        internal bool Execute(bool doDM, bool doTM, bool doLogOut)
         {
             if (String.IsNullOrEmpty(_patchFullPath))
             {
