@@ -428,7 +428,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
         /// インストール済みのバージョンを取得する
         /// </summary>
         /// <returns></returns>
-        private Minoza.SOLLATRA.PatchInstaller.Data.PatchInfoData GetInstalledPatchInfo()
+        private PatchInfoData GetInstalledPatchInfo()
         {
             try
             {

@@ -17,15 +17,15 @@ namespace Minoza.SOLLATRA.PatchInstaller.Command
         {
         }
 
-        internal static ICommand Build(Minoza.SOLLATRA.PatchInstaller.Common.ExecMode mode, XmlNode node)
+        internal static ICommand Build(ExecMode mode, XmlNode node)
         {
             ParamFilesInfo patchFileInfo = CommandBase.ParseFileInfo(node);
 
-            if (mode == Minoza.SOLLATRA.PatchInstaller.Common.ExecMode.Install)
+            if (mode == ExecMode.Install)
             {
                 return BuildInstaller(patchFileInfo);
             }
-            else if (mode == Minoza.SOLLATRA.PatchInstaller.Common.ExecMode.Uninstall)
+            else if (mode == ExecMode.Uninstall)
             {
                 return BuildUnInstaller(patchFileInfo);
             }

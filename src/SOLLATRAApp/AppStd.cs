@@ -19,7 +19,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         }
 
         private IDSSApp appDM = AppBuilder.GetAppInfo(SOLLATRAAppType.STD_DM);
-        private IDSSApp appTM = AppBuilder.GetAppInfo(Common.SOLLATRAAppType.STD_TM);
+        private IDSSApp appTM = AppBuilder.GetAppInfo(SOLLATRAAppType.STD_TM);
 
         private static AppStd _singleInstance = new AppStd();
 
@@ -63,7 +63,7 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
             return this.GetInstalledPath();
         }
 
-        public System.Version GetVersion()
+        public Version GetVersion()
         {
             if (this.appDM.IsInstalled())
             {
@@ -89,12 +89,12 @@ namespace Minoza.SOLLATRA.PatchInstaller.SOLLATRAApp
         /// <summary>
         /// Bitwise union, so a process confirmed by either module is confirmed here.
         /// </summary>
-        public Common.SOLLATRAProcessType GetConfirmExitTarget()
+        public SOLLATRAProcessType GetConfirmExitTarget()
         {
             return this.appDM.GetConfirmExitTarget() | this.appTM.GetConfirmExitTarget();
         }
 
-        public Common.SOLLATRAProcessType GetAutoExitTarget()
+        public SOLLATRAProcessType GetAutoExitTarget()
         {
             return SOLLATRAProcessType.Std_Processes;
         }
