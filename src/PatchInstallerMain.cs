@@ -124,9 +124,8 @@ namespace Minoza.SOLLATRA.PatchInstaller
             // パッチコマンドクラスのリストを取得します
             this._command = this._parser.GetPatchCommandList(execMode);
 
-            ReleaseType type;
+            ReleaseType type = this._patchInfo.Release;
             bool flag = false;
-            type = this._patchInfo.Release;
 
             // インストール済みZRP-XMLをチェックしてコマンドを作る
             if (type == ReleaseType.Official)
@@ -139,8 +138,6 @@ namespace Minoza.SOLLATRA.PatchInstaller
                 // patch info for it.
                 if (flag) // TMPフォルダにXMLがある場合はアンインストールを実施してIKCMPをアンインストール
                 {
-                    flag = false;
-
                     flag = ExecuteTemporaryUninstall(ExecMode.Uninstall);
 
                     // On failure the temporary uninstall has already rolled back, restarted the
@@ -400,12 +397,9 @@ namespace Minoza.SOLLATRA.PatchInstaller
 
             if (File.Exists(xmlFilePath))
             {
-                PatchInfoXMLParser parser = null;
-                PatchInfoData tempData = null;
-                parser = new PatchInfoXMLParser(xmlFilePath);
-                tempData = parser.GetPatchInfo();
+                PatchInfoXMLParser parser = new PatchInfoXMLParser(xmlFilePath);
 
-                PatchInfoData.MainPatchInfoData = tempData;
+                PatchInfoData.MainPatchInfoData = parser.GetPatchInfo();
                 this._commandTemp = parser.GetPatchCommandList(ExecMode.Uninstall);
                 return true;
             }
@@ -471,8 +465,7 @@ namespace Minoza.SOLLATRA.PatchInstaller
             }
 
             // インストール済みパッチを取得
-            PatchInfoData installedPatchInfo = null;
-            installedPatchInfo = GetInstalledPatchInfo();
+            PatchInfoData installedPatchInfo = GetInstalledPatchInfo();
 
             if (installedPatchInfo != null)
             {
@@ -560,12 +553,9 @@ namespace Minoza.SOLLATRA.PatchInstaller
 
             if (File.Exists(xmlFilePath))
             {
-                PatchInfoXMLParser parser = null;
-                PatchInfoData tempData = null;
-                parser = new PatchInfoXMLParser(xmlFilePath);
-                tempData = parser.GetPatchInfo();
+                PatchInfoXMLParser parser = new PatchInfoXMLParser(xmlFilePath);
 
-                revision = tempData.Revision;
+                revision = parser.GetPatchInfo().Revision;
             }
 
             return revision;
