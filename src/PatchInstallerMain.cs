@@ -727,13 +727,13 @@ namespace Minoza.SOLLATRA.PatchInstaller
                     // This name is used only if the handler exposes neither an application name
                     // nor a display name.
                     string appName = "ODMSR7";
-                    IDSSApp tmp1 = item as IDSSApp;
-                    if (null != tmp1) {
-                        appName = tmp1.GetApplicationName();
+                    IDSSApp dssApp = item as IDSSApp;
+                    if (null != dssApp) {
+                        appName = dssApp.GetApplicationName();
                     } else {
-                        IProcessInfo tmp2 = item as IProcessInfo;
-                        if (null != tmp2) {
-                            appName = tmp2.ProcessDispName;
+                        IProcessInfo processInfo = item as IProcessInfo;
+                        if (null != processInfo) {
+                            appName = processInfo.ProcessDispName;
                         }
                     }
                     PatchGUI.ShowMessage(MessageID.MSG_TARGET_IS_RUNNING, MessageBoxButtons.OK, MessageBoxIcon.Error, DialogResult.OK, appName);
